@@ -1,0 +1,16 @@
+namespace CalreRo.Interfaces
+{
+    public interface IAppUpgrade
+    {
+        void Upgrade();
+
+        /// <summary>
+        /// Reports whether the upgrade has already been purchased.
+        /// </summary>
+        bool IsUpgraded();
+
+        bool CanMakePayments();
+
+        void RestorePurchases();
+    }
+}
