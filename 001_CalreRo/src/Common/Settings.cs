@@ -19,7 +19,7 @@ namespace CalreRo.Common
 		const string DialogSaveHistoryDisplayedKey = "presented_save_game";
 		const string DialogRandomPicksInfoDisplayedKey = "presented_random_picks_info";
 		const string DialogProbablePicksInfoDisplayedKey = "presented_probable_picks_info";
-		const string DialogJackpotAlertsDisplayedKey = "presented_probable_picks_info";
+		const string DialogJackpotAlertsDisplayedKey = "presented_jackpot_alerts";
 		const string DialogGameOverviewDisplayedKey = "presented_game_overview";
 		const string DialogUserAlertInfoDisplayedKey = "user_alert_info";
 		const string DefaultGameDrawCountKey = "action_page_slider_value";

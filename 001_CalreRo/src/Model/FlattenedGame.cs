@@ -1,5 +1,3 @@
-using CalreRo.Common.Content;
-
 namespace CalreRo.Model
 {
     /// <summary>

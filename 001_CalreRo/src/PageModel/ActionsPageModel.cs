@@ -5,7 +5,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Collections.ObjectModel;
 using CalreRo.Common;
-using CalreRo.Executors;
 using CalreRo.Model;
 using System.Threading.Tasks;
 using Microsoft.WindowsAzure.MobileServices;
@@ -117,11 +116,11 @@ namespace CalreRo.PageModel
 		{
 			try
 			{
-				IsBusy = true;
+				SetBusy(true);
 				// This is the same pattern check as HistoryEnabled. When LastNumbers fails it, no
 				// request is sent and Picks keeps its old contents.
 				if (!(RegexUtils.PlainLotto.IsMatch (GameResult.LastNumbers) || RegexUtils.EnhancedLotto.IsMatch (GameResult.LastNumbers))) {
-					IsBusy = false;
+					SetBusy(false);
 					return; 
 				}
 
@@ -138,10 +137,7 @@ namespace CalreRo.PageModel
 				List<Ball[]> list = await App.MobileService.InvokeApiAsync<List<Model.Azure.Ball[]>> ("number_combinations", System.Net.Http.HttpMethod.Post, paramz);
 				ApplyZeroPadding (list);
 
-				PickedNumbersPage pnp = new PickedNumbersPage (list)
-				{
-					BindingContext = new PickedNumbersPageModel(list)
-				};
+				PickedNumbersPage pnp = new PickedNumbersPage (this);
 				List<GameResult> tmpPicks = new List<GameResult>();
 				foreach(Ball[] balls in list)
 				{
@@ -169,6 +165,7 @@ namespace CalreRo.PageModel
 				// Assigning a new collection raises a single Picks change instead of one per added
 				// item.
 				Picks = new ObservableCollection<GameResult>(tmpPicks);
+				await Application.Current.MainPage.Navigation.PushAsync (pnp);
 				if (OnGameLoaded != null) 
 					OnGameLoaded ();
 			}
@@ -181,7 +178,7 @@ namespace CalreRo.PageModel
 			}
 			finally
 			{
-				IsBusy = false;
+				SetBusy(false);
 			}
 		}
 
@@ -206,21 +203,20 @@ namespace CalreRo.PageModel
 			{
 
 				UserHistory userHistoryEntry = new UserHistory ();
-				userHistoryEntry.FrequencyAsInt = 0;
-				userHistoryEntry.GameDateAsDateTime = DateTime.Now;
-				userHistoryEntry.Game_Name = game.GameType;
-				userHistoryEntry.Option = game.Option;
-				userHistoryEntry.OptionValue = game.OptionValue;
-				userHistoryEntry.State_Name = game.StateName;
-				userHistoryEntry.Used_Combo = game.NumberCombo;
+				userHistoryEntry.ProviderId = App.AuthenticatedUser.UserId;
+				userHistoryEntry.GameCountry = game.GameCountry;
+				userHistoryEntry.GameLocale = game.StateName;
+				userHistoryEntry.GameId = game.GameId;
+				userHistoryEntry.GameDate = DateTime.Now;
+				userHistoryEntry.Picks = game.NumberCombo;
 
 				IMobileServiceTable<UserHistory> userHistory = App.MobileService.GetTable<UserHistory>();
 				await userHistory.InsertAsync(userHistoryEntry);
+				game.SavedToHistory = true;
 			}
 			catch(Exception ex)
 			{
-				// A failed insert is only logged, so the caller cannot tell whether the entry was
-				// saved.
+				// A failed insert is only logged, and the game is not marked as saved.
 				Helpers.Analytics.Manager.Instance.TrackException (ex);
 				Console.WriteLine (ex);
 			}

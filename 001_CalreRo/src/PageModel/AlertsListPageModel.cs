@@ -94,6 +94,11 @@ namespace CalreRo.PageModel
             }
         }
 
+        static Task<AzureServices> GetService()
+        {
+            return Task.FromResult(AzureServices.Instance);
+        }
+
         public async Task DeleteAlertAsync(UserAlert alert)
         {
             var table = (await GetService()).AlertsService.Table;

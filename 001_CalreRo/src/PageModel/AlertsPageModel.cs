@@ -27,7 +27,7 @@ namespace CalreRo.PageModel
             var i = Resolver.Resolve<Interfaces.IPushNotifications>();
             // Until Init finds a stored alert, the threshold defaults to the current jackpot. Its
             // null ID makes Save insert it.
-            Alert = new UserAlert { Threshold = GameResult.JackpotAsInt };
+            Alert = new UserAlert { Threshold = GameResult.JackpotAsInt, GameId = GameResult.GameId, ProviderId = App.AuthenticatedUser.UserId };
         }
 
         public GameResult GameResult {
@@ -129,7 +129,7 @@ namespace CalreRo.PageModel
         {
             // Only the first alert for this game and installation is used, and any others are
             // ignored.
-            var results = await table.Where(i => i.GameId == GameResult.GameId && i.PushChannel == App.installationId).ToListAsync();
+            var results = await table.Where(i => i.GameId == GameResult.GameId && i.ProviderId == App.AuthenticatedUser.UserId).ToListAsync();
             foreach(var a in results)
             {
                 Alert = a;
@@ -141,7 +141,7 @@ namespace CalreRo.PageModel
         {
             try
             {
-                if (Alert.ID == null)
+                if (Alert.Id == null)
                     await table.InsertAsync(Alert);
                 else
                     await table.UpdateAsync(Alert);

@@ -30,10 +30,12 @@ namespace CalreRo.PageModel
         public async Task Init()
         {
             Dictionary<string, string> headers = new Dictionary<string, string>();
-            // A signed-in user is required here, because App.AuthenticatedUser is dereferenced.
-            // The token travels in the X-ZUMO-AUTH header that Azure Mobile Apps reads for the
-            // session.
-            headers.Add("X-ZUMO-AUTH", App.AuthenticatedUser.MobileServiceAuthenticationToken);
+            // A signed-in user's token travels in the X-ZUMO-AUTH header that Azure Mobile Apps
+            // reads for the session; signed out, the log is asked for without it.
+            if (App.AuthenticatedUser != null)
+            {
+                headers.Add("X-ZUMO-AUTH", App.AuthenticatedUser.MobileServiceAuthenticationToken);
+            }
             List<GameLog> results = await DependencyService.Get<IGameLogService>().GetGameLogHistoryAsync(GameResult.GameId, GameResult.GameCountry, headers);
             foreach (GameLog log in results)
             {

@@ -61,8 +61,8 @@ namespace CalreRo.PageModel
             // The filter runs on the server, so only the signed-in user's plays dated at or before
             // the cut-off are fetched.
             var historyList = await this.table.Where(userhistory =>
-                        userhistory.UserId == UserState.UserId &&
-                        userhistory.LotteryDate <= dt)
+                        userhistory.ProviderId == UserState.UserId &&
+                        userhistory.GameDate <= dt)
                 .ToListAsync();
 
             // Results are appended to History without clearing it, so each call adds the fetched

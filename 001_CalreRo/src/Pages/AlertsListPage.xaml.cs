@@ -96,8 +96,9 @@ namespace CalreRo.Pages
                 return;
 
             await PageModel.DeleteAlertAsync(userAlert);
-            // Called again after each delete so that removing the last alert switches the page to
-            // the empty notice.
+            // Reloaded and laid out again after each delete so that the alert leaves the list and
+            // removing the last one switches the page to the empty notice.
+            await PageModel.Init();
             Layout();
         }
     }

@@ -117,11 +117,11 @@ namespace CalreRo.Pages
 		{
 		    if (Device.OS == TargetPlatform.WinPhone)
 		    {
-		        await Navigation.PushAsync(new LottoSelectionWinPhonePage());
+		        await Navigation.PushAsync(new LottoSelectionWinPhonePage(true));
 		    }
 		    else
 		    {
-                await Navigation.PushAsync(new LottoSelectionPage());
+                await Navigation.PushAsync(new LottoSelectionPage(true));
 		    }
         }
 
@@ -139,9 +139,15 @@ namespace CalreRo.Pages
 
         private async void OnItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
+            if (e.SelectedItem == null)
+            {
+                return;
+            }
+
             var game = (GameResult) e.SelectedItem;
 
-            await Navigation.PushAsync(new LottoSelectionPage(true));
+            await Navigation.PushAsync(new ActionsPage(game));
+            ((ListView)sender).SelectedItem = null;
         }
 
 		private void OnGameDetailsBindingContextChanged(object sender, EventArgs e)

@@ -8,7 +8,6 @@ using CalreRo.Common;
 using CalreRo.Interfaces;
 using CalreRo.Model;
 using XLabs.Ioc;
-using XLabs.Platform.Device;
 using XLabs.Platform.Services;
 using Xamarin.Forms;
 

@@ -85,7 +85,9 @@ namespace CalreRo.Pages
             }
 
             IAppUpgrade upgrade = Resolver.Resolve<IAppUpgrade>();
-            var currentCount = Settings.PickerCount;
+            // Each multi-game pick is counted, so the free uses count down.
+            var currentCount = Settings.PickerCount + 1;
+            Settings.PickerCount = currentCount;
             // A count of 1 passes without a prompt. From 2 up to the freebie limit the user sees
             // how many free uses remain. At or past the limit, the multi-game block message is
             // shown instead.
@@ -252,7 +254,7 @@ namespace CalreRo.Pages
             }
         }
 
-        private async void AddToHistory(MobileServiceAuthenticationProvider provider)
+        private async void AddToHistory(MobileServiceAuthenticationProvider provider, GameResult game)
         {
             // Saving through the gesture shows the user already knows it, so the one-time hint is
             // marked as shown.
@@ -268,7 +270,7 @@ namespace CalreRo.Pages
                 var isUpgraded = await this.CheckUpgrade();
                 if (isUpgraded)
                 {
-                    await PageModel.AddToHistoryAsync(PageModel.GameResult);
+                    await PageModel.AddToHistoryAsync(game);
                 }
             }
         }
@@ -287,9 +289,9 @@ namespace CalreRo.Pages
             {
                 var config = new ActionSheetConfig().SetTitle(Constants.AuthenticationTitle);
 
-                config.Add(Constants.Facebook, () => AddToHistory(MobileServiceAuthenticationProvider.Facebook));
-                config.Add(Constants.Google, () => AddToHistory(MobileServiceAuthenticationProvider.Google));
-                config.Add(Constants.Twitter, () => AddToHistory(MobileServiceAuthenticationProvider.Twitter));
+                config.Add(Constants.Facebook, () => AddToHistory(MobileServiceAuthenticationProvider.Facebook, game));
+                config.Add(Constants.Google, () => AddToHistory(MobileServiceAuthenticationProvider.Google, game));
+                config.Add(Constants.Twitter, () => AddToHistory(MobileServiceAuthenticationProvider.Twitter, game));
 
                 if (Device.OS == TargetPlatform.WinPhone)
                 {

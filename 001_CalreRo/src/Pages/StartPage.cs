@@ -2,9 +2,7 @@ namespace CalreRo.Pages
 {
 	using System;
 
-	using XLabs.Platform.Device;
 	using XLabs.Platform.Services;
-    using XLabs.Forms.Controls;
 	using Xamarin.Forms;
 
 	using CalreRo.PageModel;

@@ -131,7 +131,7 @@ namespace CalreRo.Shared
             string document = null;
 
            
-            var request = (HttpWebRequest)WebRequest.Create(url);
+            var request = WebRequest.Create(url);
             var response = await request.GetResponseAsync();
 
             using(response)

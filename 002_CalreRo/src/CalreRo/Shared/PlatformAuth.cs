@@ -6,11 +6,9 @@ using Android.OS;
 using Android.Webkit;
 using CalreRo.Interfaces;
 using Microsoft.WindowsAzure.MobileServices;
-using Microsoft.WindowsAzure.MobileServices.Sync;
 using XLabs.Ioc;
 using XLabs.Platform.Services;
 using Xamarin.Forms;
-using Android.Views;
 
 namespace CalreRo.Shared
 {
