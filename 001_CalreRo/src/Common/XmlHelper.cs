@@ -160,7 +160,9 @@ namespace CalreRo.Common
                     into gLocale
                     select gLocale.First()).ToList();
 
-            Countries.Clear();
+            // Built apart and swapped in whole, so a load running at the same time (the start page's
+            // and the download's) never adds to the list that the other one fills.
+            var created = new List<GameCountry>();
 
             foreach (var item in countries)
             {
@@ -178,14 +180,15 @@ namespace CalreRo.Common
                 };
                 gCountry.GameLocales = gameLocales.Where(locale => locale.Country == item.Country).ToList();
 
-                Countries.Add(gCountry);
+                created.Add(gCountry);
             }
 
             // Sorting ascending by locale count and then reversing puts the most locales first,
             // for example counts 1, 3, 2 become 3, 2, 1. Sort is not stable, so the order of ties
             // is not fixed.
-            Countries.Sort((c1, c2) => c1.GameLocales.Count().CompareTo(c2.GameLocales.Count()));
-            Countries.Reverse();
+            created.Sort((c1, c2) => c1.GameLocales.Count().CompareTo(c2.GameLocales.Count()));
+            created.Reverse();
+            Countries = created;
         }
     }
 }

@@ -208,7 +208,7 @@ namespace CalreRo.PageModel
 				userHistoryEntry.GameLocale = game.StateName;
 				userHistoryEntry.GameId = game.GameId;
 				userHistoryEntry.GameDate = DateTime.Now;
-				userHistoryEntry.Picks = game.NumberCombo;
+				userHistoryEntry.Picks = game.LastNumbers;
 
 				IMobileServiceTable<UserHistory> userHistory = App.MobileService.GetTable<UserHistory>();
 				await userHistory.InsertAsync(userHistoryEntry);
