@@ -14,10 +14,6 @@ namespace Android.Net
         /// <summary>A URI from its text.</summary>
         public static Uri Parse(string uriString)
         {
-            if (uriString == null)
-            {
-                throw new System.ArgumentNullException(nameof(uriString));
-            }
             return new Uri(uriString);
         }
 

@@ -53,10 +53,6 @@ namespace Stubs.Device
         /// <summary>Starts the main loop and the activity on it (OnCreate), as Android starts the launcher activity; returns once idle.</summary>
         public static void Start(Android.App.Activity activity)
         {
-            if (activity == null)
-            {
-                throw new ArgumentNullException(nameof(activity));
-            }
             if (loop != null)
             {
                 Stop();
@@ -222,10 +218,6 @@ namespace Stubs.Device
         /// <summary>Records a started activity and prints it.</summary>
         internal static void RecordActivity(Intent intent)
         {
-            if (intent == null)
-            {
-                throw new ArgumentNullException(nameof(intent));
-            }
             lock (sync)
             {
                 startedActivities.Add(intent);

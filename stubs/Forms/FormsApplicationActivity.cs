@@ -9,10 +9,6 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>Makes the application current and hands it to the device, which starts it and shows its MainPage.</summary>
         protected void LoadApplication(Application application)
         {
-            if (application == null)
-            {
-                throw new ArgumentNullException(nameof(application));
-            }
             Application.Current = application;
             Stubs.Device.Phone.Load(application);
         }

@@ -18,22 +18,10 @@ namespace Microsoft.WindowsAzure.MobileServices
         /// <summary>The header that carries the signed-in user's token.</summary>
         internal const string AuthHeader = "X-ZUMO-AUTH";
 
-        /// <summary>Creates a client for the backend at the given address (kept for the record; nothing is sent there).</summary>
+        /// <summary>Creates a client for the backend at the given address; nothing is sent there, the backend stand-in answers in-process.</summary>
         public MobileServiceClient(string applicationUrl, string applicationKey)
         {
-            if (string.IsNullOrEmpty(applicationUrl))
-            {
-                throw new ArgumentNullException(nameof(applicationUrl));
-            }
-            ApplicationUrl = applicationUrl;
-            ApplicationKey = applicationKey;
         }
-
-        /// <summary>The backend's address as given.</summary>
-        internal string ApplicationUrl { get; private set; }
-
-        /// <summary>The application key as given.</summary>
-        internal string ApplicationKey { get; private set; }
 
         /// <summary>The signed-in user; its token goes with every call.</summary>
         public MobileServiceUser CurrentUser { get; set; }
@@ -73,10 +61,6 @@ namespace Microsoft.WindowsAzure.MobileServices
         public async Task<HttpResponseMessage> InvokeApiAsync(string apiName, HttpContent content, HttpMethod method,
             IDictionary<string, string> requestHeaders, IDictionary<string, string> parameters)
         {
-            if (string.IsNullOrEmpty(apiName))
-            {
-                throw new ArgumentNullException(nameof(apiName));
-            }
             var request = CreateRequest(method ?? HttpMethod.Post, "api/" + apiName, parameters);
             request.Content = content;
             if (requestHeaders != null)

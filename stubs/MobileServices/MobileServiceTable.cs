@@ -94,10 +94,6 @@ namespace Microsoft.WindowsAzure.MobileServices
         /// <summary>The item as a JSON row, its id (in any letter case) under "id".</summary>
         static JObject ToRow(T item)
         {
-            if (item == null)
-            {
-                throw new ArgumentNullException(nameof(item));
-            }
             var row = JObject.FromObject(item);
             var idProperty = row.Properties().FirstOrDefault(p => string.Equals(p.Name, "id", StringComparison.OrdinalIgnoreCase));
             if (idProperty != null && idProperty.Name != "id")
@@ -138,7 +134,7 @@ namespace Microsoft.WindowsAzure.MobileServices
         public MobileServiceTableQuery(MobileServiceTable<T> table, Expression<Func<T, bool>> predicate)
         {
             this.table = table;
-            this.predicate = predicate ?? throw new ArgumentNullException(nameof(predicate));
+            this.predicate = predicate;
         }
 
         /// <summary>Runs the query.</summary>

@@ -9,191 +9,70 @@ namespace PCLStorage
     /// <summary>A folder of the disk.</summary>
     public class FileSystemFolder : IFolder
     {
+        private readonly string path;
+
         /// <summary>The folder at that path.</summary>
         public FileSystemFolder(string path)
         {
-            Path = path;
-            Name = System.IO.Path.GetFileName(path.TrimEnd(System.IO.Path.DirectorySeparatorChar));
+            this.path = path;
         }
-
-        /// <inheritdoc/>
-        public string Name { get; }
-
-        /// <inheritdoc/>
-        public string Path { get; }
 
         /// <inheritdoc/>
         public Task<ExistenceCheckResult> CheckExistsAsync(string name)
         {
-            return Run(() => CheckExists(name));
+            var child = Path.Combine(path, name);
+            return Task.FromResult(File.Exists(child) ? ExistenceCheckResult.FileExists
+                : Directory.Exists(child) ? ExistenceCheckResult.FolderExists
+                : ExistenceCheckResult.NotFound);
         }
 
         /// <inheritdoc/>
         public Task<IFolder> GetFolderAsync(string name)
         {
-            return Run(() => GetFolder(name));
+            var child = Path.Combine(path, name);
+            return Directory.Exists(child)
+                ? Task.FromResult<IFolder>(new FileSystemFolder(child))
+                : Task.FromException<IFolder>(new DirectoryNotFoundException("Folder not found: " + child));
         }
 
         /// <inheritdoc/>
         public Task<IFile> GetFileAsync(string name)
         {
-            return Run(() => GetFile(name));
+            var child = Path.Combine(path, name);
+            return File.Exists(child)
+                ? Task.FromResult<IFile>(new FileSystemFile(child))
+                : Task.FromException<IFile>(new FileNotFoundException("File not found: " + child, child));
         }
 
         /// <inheritdoc/>
         public Task<IFolder> CreateFolderAsync(string name, CreationCollisionOption option)
         {
-            return Run(() => CreateFolder(name, option));
+            var child = Replace(name);
+            Directory.CreateDirectory(child);
+            return Task.FromResult<IFolder>(new FileSystemFolder(child));
         }
 
         /// <inheritdoc/>
         public Task<IFile> CreateFileAsync(string name, CreationCollisionOption option)
         {
-            return Run(() => CreateFile(name, option));
+            var child = Replace(name);
+            File.WriteAllBytes(child, Array.Empty<byte>());
+            return Task.FromResult<IFile>(new FileSystemFile(child));
         }
 
-        private static Task<T> Run<T>(Func<T> work)
+        /// <summary>Removes what stands under the name (ReplaceExisting), giving its path.</summary>
+        private string Replace(string name)
         {
-            try
+            var child = Path.Combine(path, name);
+            if (Directory.Exists(child))
             {
-                return Task.FromResult(work());
+                Directory.Delete(child, true);
             }
-            catch (Exception e)
+            else if (File.Exists(child))
             {
-                return Task.FromException<T>(e);
+                File.Delete(child);
             }
-        }
-
-        private ExistenceCheckResult CheckExists(string name)
-        {
-            var path = Child(name);
-            if (File.Exists(path))
-            {
-                return ExistenceCheckResult.FileExists;
-            }
-            if (Directory.Exists(path))
-            {
-                return ExistenceCheckResult.FolderExists;
-            }
-            return ExistenceCheckResult.NotFound;
-        }
-
-        private IFolder GetFolder(string name)
-        {
-            var path = Child(name);
-            if (!Directory.Exists(path))
-            {
-                throw new DirectoryNotFoundException("Folder not found: " + path);
-            }
-            return new FileSystemFolder(path);
-        }
-
-        private IFile GetFile(string name)
-        {
-            var path = Child(name);
-            if (!File.Exists(path))
-            {
-                throw new FileNotFoundException("File not found: " + path, path);
-            }
-            return new FileSystemFile(path);
-        }
-
-        private IFolder CreateFolder(string name, CreationCollisionOption option)
-        {
-            var path = Child(name);
-            if (Taken(path))
-            {
-                switch (option)
-                {
-                    case CreationCollisionOption.GenerateUniqueName:
-                        path = UniquePath(name);
-                        break;
-                    case CreationCollisionOption.ReplaceExisting:
-                        Remove(path);
-                        break;
-                    case CreationCollisionOption.FailIfExists:
-                        throw new IOException("Already exists: " + path);
-                    case CreationCollisionOption.OpenIfExists:
-                        if (File.Exists(path))
-                        {
-                            throw new IOException("A file has that name: " + path);
-                        }
-                        return new FileSystemFolder(path);
-                    default:
-                        throw new ArgumentOutOfRangeException(nameof(option));
-                }
-            }
-            Directory.CreateDirectory(path);
-            return new FileSystemFolder(path);
-        }
-
-        private IFile CreateFile(string name, CreationCollisionOption option)
-        {
-            var path = Child(name);
-            if (Taken(path))
-            {
-                switch (option)
-                {
-                    case CreationCollisionOption.GenerateUniqueName:
-                        path = UniquePath(name);
-                        break;
-                    case CreationCollisionOption.ReplaceExisting:
-                        Remove(path);
-                        break;
-                    case CreationCollisionOption.FailIfExists:
-                        throw new IOException("Already exists: " + path);
-                    case CreationCollisionOption.OpenIfExists:
-                        if (Directory.Exists(path))
-                        {
-                            throw new IOException("A folder has that name: " + path);
-                        }
-                        return new FileSystemFile(path);
-                    default:
-                        throw new ArgumentOutOfRangeException(nameof(option));
-                }
-            }
-            File.WriteAllBytes(path, Array.Empty<byte>());
-            return new FileSystemFile(path);
-        }
-
-        private string Child(string name)
-        {
-            if (string.IsNullOrEmpty(name))
-            {
-                throw new ArgumentException("A name is needed.", nameof(name));
-            }
-            return System.IO.Path.Combine(Path, name);
-        }
-
-        private static bool Taken(string path)
-        {
-            return File.Exists(path) || Directory.Exists(path);
-        }
-
-        private static void Remove(string path)
-        {
-            if (Directory.Exists(path))
-            {
-                Directory.Delete(path, true);
-            }
-            else if (File.Exists(path))
-            {
-                File.Delete(path);
-            }
-        }
-
-        private string UniquePath(string name)
-        {
-            var stem = System.IO.Path.GetFileNameWithoutExtension(name);
-            var extension = System.IO.Path.GetExtension(name);
-            for (var n = 2; ; n++)
-            {
-                var path = Child(stem + " (" + n + ")" + extension);
-                if (!Taken(path))
-                {
-                    return path;
-                }
-            }
+            return child;
         }
     }
 
@@ -201,30 +80,24 @@ namespace PCLStorage
     public class FileSystemFile : IFile
     {
         private static readonly Encoding Utf8 = new UTF8Encoding(false);
+        private readonly string path;
 
         /// <summary>The file at that path.</summary>
         public FileSystemFile(string path)
         {
-            Path = path;
-            Name = System.IO.Path.GetFileName(path);
+            this.path = path;
         }
-
-        /// <inheritdoc/>
-        public string Name { get; }
-
-        /// <inheritdoc/>
-        public string Path { get; }
 
         /// <inheritdoc/>
         public Task<string> ReadAllTextAsync()
         {
-            return File.ReadAllTextAsync(Path, Utf8);
+            return File.ReadAllTextAsync(path, Utf8);
         }
 
         /// <inheritdoc/>
         public Task WriteAllTextAsync(string contents)
         {
-            return File.WriteAllTextAsync(Path, contents ?? string.Empty, Utf8);
+            return File.WriteAllTextAsync(path, contents, Utf8);
         }
     }
 }

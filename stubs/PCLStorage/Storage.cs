@@ -14,35 +14,20 @@ namespace PCLStorage
     /// <summary>What to do when the name to create is already taken.</summary>
     public enum CreationCollisionOption
     {
-        /// <summary>Make a new name: "name (2)", "name (3)", ...</summary>
-        GenerateUniqueName,
-
         /// <summary>Replace what is there (a folder comes back empty, a file empty).</summary>
-        ReplaceExisting,
-
-        /// <summary>Throw an IOException.</summary>
-        FailIfExists,
-
-        /// <summary>Return what is there.</summary>
-        OpenIfExists
+        ReplaceExisting
     }
 
     /// <summary>A folder.</summary>
     public interface IFolder
     {
-        /// <summary>The folder's name.</summary>
-        string Name { get; }
-
-        /// <summary>The folder's full path.</summary>
-        string Path { get; }
-
         /// <summary>Whether a file or folder of that name is in this folder.</summary>
         Task<ExistenceCheckResult> CheckExistsAsync(string name);
 
-        /// <summary>The subfolder of that name; throws DirectoryNotFoundException when missing.</summary>
+        /// <summary>The subfolder of that name; fails with DirectoryNotFoundException when missing.</summary>
         Task<IFolder> GetFolderAsync(string name);
 
-        /// <summary>The file of that name; throws FileNotFoundException when missing.</summary>
+        /// <summary>The file of that name; fails with FileNotFoundException when missing.</summary>
         Task<IFile> GetFileAsync(string name);
 
         /// <summary>Creates a subfolder, handling a taken name as the option says.</summary>
@@ -55,12 +40,6 @@ namespace PCLStorage
     /// <summary>A file.</summary>
     public interface IFile
     {
-        /// <summary>The file's name.</summary>
-        string Name { get; }
-
-        /// <summary>The file's full path.</summary>
-        string Path { get; }
-
         /// <summary>The file's contents as UTF-8 text.</summary>
         Task<string> ReadAllTextAsync();
 

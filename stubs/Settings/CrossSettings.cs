@@ -34,11 +34,6 @@ namespace Refractored.Xam.Settings
 
         public T GetValueOrDefault<T>(string key, T defaultValue = default(T))
         {
-            if (key == null)
-            {
-                throw new ArgumentNullException(nameof(key));
-            }
-
             lock (Gate)
             {
                 JToken token;
@@ -52,11 +47,6 @@ namespace Refractored.Xam.Settings
 
         public bool AddOrUpdateValue<T>(string key, T value)
         {
-            if (key == null)
-            {
-                throw new ArgumentNullException(nameof(key));
-            }
-
             lock (Gate)
             {
                 var values = Load();

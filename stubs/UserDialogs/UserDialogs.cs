@@ -45,11 +45,6 @@ namespace Acr.UserDialogs
 
         public void ActionSheet(ActionSheetConfig config)
         {
-            if (config == null)
-            {
-                throw new ArgumentNullException(nameof(config));
-            }
-
             var cancel = config.Cancel;
             var destructive = config.Destructive;
             var buttons = config.Options.Select(o => o.Text).ToArray();

@@ -28,15 +28,6 @@ namespace XLabs.Platform.Services
         /// <inheritdoc/>
         public void Store(string key, byte[] dataBytes)
         {
-            if (key == null)
-            {
-                throw new ArgumentNullException(nameof(key));
-            }
-            if (dataBytes == null)
-            {
-                throw new ArgumentNullException(nameof(dataBytes));
-            }
-
             lock (Gate)
             {
                 var values = Load();
@@ -48,11 +39,6 @@ namespace XLabs.Platform.Services
         /// <inheritdoc/>
         public byte[] Retrieve(string key)
         {
-            if (key == null)
-            {
-                throw new ArgumentNullException(nameof(key));
-            }
-
             lock (Gate)
             {
                 string value;
@@ -63,11 +49,6 @@ namespace XLabs.Platform.Services
         /// <inheritdoc/>
         public void Delete(string key)
         {
-            if (key == null)
-            {
-                throw new ArgumentNullException(nameof(key));
-            }
-
             lock (Gate)
             {
                 var values = Load();
