@@ -11,17 +11,8 @@ namespace CalreRo.Model
 	public class GameResult : Game
 	{
 		public GameResult (Game game, GameLocale locale, int position)
+			: this (game, locale.StateName, locale.Country, Constants.GameColors [position % Constants.GameColors.Length])
 		{
-			GameId = game.GameId;
-			GameName = game.GameName;
-			LastDrawDate = game.LastDrawDate;
-			LastNumbers = game.LastNumbers;
-			NextDrawDate = game.NextDrawDate;
-			Jackpot = game.Jackpot;
-			StateName = locale.StateName;
-			GameCountry = locale.Country;
-			GameColor = Constants.GameColors [position % Constants.GameColors.Length];
-			Options = new Dictionary<string, string> ();
 		}
 
 		/// <summary>
@@ -30,16 +21,8 @@ namespace CalreRo.Model
 		/// Mega Ball: 07".
 		/// </summary>
 		public GameResult (GameResult source, string option, string optionValue, string numberCombo)
+			: this (source, source.StateName, source.GameCountry, source.GameColor)
 		{
-			GameId = source.GameId;
-			GameName = source.GameName;
-			LastDrawDate = source.LastDrawDate;
-			NextDrawDate = source.NextDrawDate;
-			Jackpot = source.Jackpot;
-			StateName = source.StateName;
-			GameCountry = source.GameCountry;
-			GameColor = source.GameColor;
-			Options = new Dictionary<string, string> ();
 			NumberCombo = numberCombo;
 			var picks = numberCombo.Split ('|');
 			var next = 0;
@@ -47,6 +30,20 @@ namespace CalreRo.Model
 
 			if (!string.IsNullOrEmpty (option))
 				WithOption (option, optionValue);
+		}
+
+		private GameResult (Game game, string stateName, string gameCountry, Color gameColor)
+		{
+			GameId = game.GameId;
+			GameName = game.GameName;
+			LastDrawDate = game.LastDrawDate;
+			LastNumbers = game.LastNumbers;
+			NextDrawDate = game.NextDrawDate;
+			Jackpot = game.Jackpot;
+			StateName = stateName;
+			GameCountry = gameCountry;
+			GameColor = gameColor;
+			Options = new Dictionary<string, string> ();
 		}
 
 		public string StateName { get; set; }
