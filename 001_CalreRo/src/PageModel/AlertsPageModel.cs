@@ -127,7 +127,7 @@ namespace CalreRo.PageModel
 
         public async Task Init()
         {
-            // Only the first alert for this game and installation is used, and any others are
+            // Only the first alert for this game and user is used, and any others are
             // ignored.
             var results = await table.Where(i => i.GameId == GameResult.GameId && i.ProviderId == App.AuthenticatedUser.UserId).ToListAsync();
             foreach(var a in results)
