@@ -1,7 +1,6 @@
 // Stand-in for Xamarin.Forms' Android platform (the host): the platform services behind Xamarin.Forms.Device.
 using System;
 using System.IO;
-using System.Net.Http;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
@@ -15,8 +14,6 @@ namespace Xamarin.Forms.Platform.Android
     /// <summary>Device services on the phone: its main thread, timers, ticker and Android's named sizes.</summary>
     internal sealed class AndroidPlatformServices : IPlatformServices
     {
-        static readonly HttpClient http = new HttpClient();
-
         public bool IsInvokeRequired
         {
             get { return !Phone.IsMainThread; }
@@ -105,7 +102,7 @@ namespace Xamarin.Forms.Platform.Android
 
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken)
         {
-            return http.GetStreamAsync(uri, cancellationToken);
+            throw new NotSupportedException("The device stand-in loads no remote images or streams.");
         }
 
         public IIsolatedStorageFile GetUserStoreForApplication()
