@@ -70,8 +70,11 @@ namespace CalreRo.Tests
         [Fact]
         public void DecimalConverter_ShowsCurrency_AndReadsTypedAmountsBack()
         {
-            CultureInfo.CurrentCulture = new CultureInfo("en-US");
             var converter = new DecimalConverter();
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            Assert.Equal(1500000m, converter.ConvertBack(converter.Convert(1500000m, typeof(string), null, CultureInfo.CurrentCulture), typeof(string), null, CultureInfo.CurrentCulture));
+
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
 
             Assert.Equal("$1,500,000", converter.Convert(1500000m, typeof(string), null, CultureInfo.CurrentCulture));
             Assert.Equal("text", converter.Convert("text", typeof(string), null, CultureInfo.CurrentCulture));
@@ -186,11 +189,15 @@ namespace CalreRo.Tests
         }
 
         [Fact]
-        public void TriggerAmount_IsZeroForUnparsableText_AndCappedWhenItOverflows()
+        public void TriggerAmount_ReadsTheShownAmount_IsZeroForUnparsableText_AndCappedWhenItOverflows()
         {
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
             App.AuthenticatedUser = new MobileServiceUser("sid:someone");
             var game = new GameResult(new Game { GameId = "201", GameName = "Lotto 6/49", LastNumbers = "01-02-03", Jackpot = "5000000" }, new GameLocale(), 0);
             var model = new AlertsPageModel(game);
+
+            model.TriggerAmount = "$1,500,000";
+            Assert.Equal(1500000, model.Alert.Threshold);
 
             model.TriggerAmount = "lots";
             Assert.Equal(0, model.Alert.Threshold);

@@ -38,7 +38,9 @@ namespace CalreRo.Common
 				return value;
 			}
 
-			int dot = strValue.IndexOf('.');
+			// The decimal separator of the culture that Convert formats with: a dot in en-US, a
+			// comma where the dot groups thousands.
+			int dot = strValue.IndexOf(NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator, StringComparison.Ordinal);
 
 			// If a decimal place was found, trim the string to end at dot
 			//

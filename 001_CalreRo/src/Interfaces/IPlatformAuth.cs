@@ -12,6 +12,6 @@ namespace CalreRo.Interfaces
 
         bool LoadCachedAuthorization();
 
-        void ClearAuthorizationAsync();
+        Task ClearAuthorizationAsync();
     }
 }

@@ -78,9 +78,10 @@ namespace CalreRo.PageModel
                 try
                 {
                     decimal v;
-                    decimal.TryParse(value, out v);
-                    // decimal.TryParse does not throw. Unparsable text leaves v at 0, so Threshold
-                    // becomes 0. The cast drops fractions (1234.99 becomes 1234) and throws
+                    decimal.TryParse(value, System.Globalization.NumberStyles.Currency, null, out v);
+                    // decimal.TryParse does not throw. The shown form, with its currency symbol and
+                    // separators, is read back; unparsable text leaves v at 0, so Threshold becomes 0.
+                    // The cast drops fractions (1234.99 becomes 1234) and throws
                     // OverflowException above 2,147,483,647, which the catch handles.
                     Alert.Threshold = (int)v;
                 }

@@ -192,7 +192,7 @@ namespace CalreRo.Pages
                 IsBusy = true;
                 try
                 {
-                    DependencyService.Get<IPlatformAuth>().ClearAuthorizationAsync();
+                    await DependencyService.Get<IPlatformAuth>().ClearAuthorizationAsync();
                     IsAuthenticated = false;
                     // The toolbar is rebuilt because the menu may now have to disappear, which
                     // happens everywhere except on iOS without an upgrade.

@@ -107,7 +107,7 @@ namespace CalreRo.Pages
                 // The finally block resets IsBusy even if ClearAuthorizationAsync throws.
                 try
                 {
-                    DependencyService.Get<IPlatformAuth>().ClearAuthorizationAsync();
+                    await DependencyService.Get<IPlatformAuth>().ClearAuthorizationAsync();
                     // Rebuilt so the Logout item reflects App.AuthenticatedUser after sign-out.
                     SetupToolbar();
                 }

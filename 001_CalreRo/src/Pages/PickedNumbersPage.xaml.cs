@@ -23,8 +23,6 @@ namespace CalreRo.Pages
         public PickedNumbersPage(ActionsPageModel PageModel)
         {
             this.PageModel = PageModel;
-            this.PageModel.OnBusyUpdate += OnBusyUpdate;
-            this.PageModel.OnGameLoaded += OnGameLoaded;
 
             BindingContext = this.PageModel;
 
@@ -54,6 +52,11 @@ namespace CalreRo.Pages
         protected async override void OnAppearing()
         {
             base.OnAppearing();
+
+            // Attached on every appearance and removed in OnDisappearing, so they come back when
+            // the page shows again after the play log.
+            PageModel.OnBusyUpdate += OnBusyUpdate;
+            PageModel.OnGameLoaded += OnGameLoaded;
 
             if (Settings.DialogSaveHistoryDisplayed == false)
             {

@@ -92,7 +92,7 @@ namespace CalreRo.Shared
             }
         }
 
-        public void ClearAuthorizationAsync()
+        public async Task ClearAuthorizationAsync()
         {
             try{
                 var app = new Android.Webkit.WebView(Forms.Context);
@@ -131,11 +131,9 @@ namespace CalreRo.Shared
                 Console.WriteLine(e.Message);
             }
 
-            // Not awaited: the method returns and clears the user before unregistration finishes,
-            // and errors are only logged inside.
-            Task.Run(async () => {
-                await UnregisterNotificationHub();
-            });
+            // Awaited, so callers see the user signed out only once unregistration has finished;
+            // its errors are logged inside.
+            await UnregisterNotificationHub();
 
             App.AuthenticatedUser = null;
         }
