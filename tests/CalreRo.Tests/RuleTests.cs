@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading.Tasks;
 using CalreRo.Common;
@@ -123,12 +125,49 @@ namespace CalreRo.Tests
             var failures = new List<string>();
             var helper = new DownloadHelper();
             helper.DownloadFailed += e => failures.Add(e.Message);
+            var unreachable = "http://" + IPAddress.Loopback + ":" + FreePort() + "/lotteries.xml";
 
-            await helper.CreateDownloadTaskAsync(new Uri(Path.Combine(DataFolder, "missing.xml")).AbsoluteUri);
+            await helper.CreateDownloadTaskAsync(unreachable);
             Phone.AirplaneMode = true;
-            await helper.CreateDownloadTaskAsync(new Uri(Path.Combine(DataFolder, "missing.xml")).AbsoluteUri);
+            await helper.CreateDownloadTaskAsync(unreachable);
 
             Assert.Equal(new[] { "Unable to connect to remote server.", Constants.NetworkUnreachable }, failures);
+        }
+
+        [Fact]
+        public async Task DownloadHelper_StopsAFeedPastTheClientsBufferSize_AndKeepsTheStoredOne()
+        {
+            Start();
+            var file = Path.Combine(DataFolder, "LocalStorage", Constants.XML_DOCUMENT_FOLDER, Constants.XML_DOCUMENT_LOTTERIES);
+            var stored = File.ReadAllText(file);
+            var port = FreePort();
+            using var server = new HttpListener();
+            server.Prefixes.Add("http://" + IPAddress.Loopback + ":" + port + "/");
+            server.Start();
+            _ = Task.Run(async () =>
+            {
+                var context = await server.GetContextAsync();
+                var body = System.Text.Encoding.UTF8.GetBytes(stored + new string(' ', 2 * 1024 * 1024));
+                await context.Response.OutputStream.WriteAsync(body, 0, body.Length);
+                context.Response.Close();
+            });
+            var failures = new List<string>();
+            var helper = new DownloadHelper();
+            helper.DownloadFailed += e => failures.Add(e.Message);
+
+            await helper.CreateDownloadTaskAsync("http://" + IPAddress.Loopback + ":" + port + "/lotteries.xml");
+
+            Assert.Equal(new[] { "Unable to connect to remote server." }, failures);
+            Assert.Equal(stored, File.ReadAllText(file));
+        }
+
+        private static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
 
         [Fact]

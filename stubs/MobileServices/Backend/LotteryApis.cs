@@ -32,10 +32,10 @@ namespace MobileServices.Backend
             }
         }
 
-        /// <summary>{"url": the file: URL of the results feed beside the binaries}.</summary>
+        /// <summary>{"url": the address of the results feed on its web server}.</summary>
         static HttpResponseMessage XmlEndpoint()
         {
-            return MobileBackend.Json(HttpStatusCode.OK, new JObject { ["url"] = new Uri(SampleData.FeedFile).AbsoluteUri });
+            return MobileBackend.Json(HttpStatusCode.OK, new JObject { ["url"] = FeedServer.Url });
         }
 
         /// <summary>

@@ -76,14 +76,18 @@ namespace CalreRo.Shared
             
                 try
                 {
-                    string doc = await GetURLContentsAsync(url);
+                    string doc = await GetURLContentsAsync(httpClient, url);
+                    // An empty document is reported as a failure and the stored one is kept.
+                    if (string.IsNullOrEmpty(doc))
+                    {
+                        throw new Exception("The results file is empty.");
+                    }
+
                     // Saving comes before the reload, and completion is raised only after both
                     // succeed.
                     await SaveDocumentAsync(doc);
                     await XmlHelper.Instance.InitializeAsync(true);
                 
-                    // An empty document is still saved and reloaded, but no completion event is
-                    // raised.
                     if (!string.IsNullOrEmpty(doc) && DownloadCompleted != null)
                     {
                         DownloadCompleted();
@@ -115,6 +119,10 @@ namespace CalreRo.Shared
                                     msg = "Unable to connect to remote server.";
                                     break;
                             }
+                        } else if (ex is HttpRequestException || ex is TaskCanceledException)
+                        {
+                            // The client's errors and its timeout read as a connection failure too.
+                            msg = "Unable to connect to remote server.";
                         } else
                         {
                             msg = ex.Message;
@@ -126,21 +134,13 @@ namespace CalreRo.Shared
             }
         }
 
-        async Task<string> GetURLContentsAsync(string url)
+        async Task<string> GetURLContentsAsync(HttpClient httpClient, string url)
         {
             string document = null;
 
-           
-            var request = WebRequest.Create(url);
-            var response = await request.GetResponseAsync();
-
-            using(response)
-            using (Stream stream = response.GetResponseStream())
-            {
-                // The body is always decoded as UTF-8.
-                StreamReader reader = new StreamReader(stream, Encoding.UTF8);
-                document = reader.ReadToEnd();
-            }
+            // The client's timeout and buffer size bound the whole download. The body is decoded
+            // by its charset, as UTF-8 when it names none.
+            document = await httpClient.GetStringAsync(url);
         
             return document;
         }

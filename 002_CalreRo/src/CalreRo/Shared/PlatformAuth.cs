@@ -50,11 +50,12 @@ namespace CalreRo.Shared
                     var cache = Resolver.Resolve<ISecureStorage>();
                     cache.Store(KEY_UID, System.Text.Encoding.UTF8.GetBytes(App.AuthenticatedUser.UserId));
                     cache.Store(KEY_TOKEN, System.Text.Encoding.UTF8.GetBytes(App.AuthenticatedUser.MobileServiceAuthenticationToken));
+
+                    // Only the fresh path registers here; LoadCachedAuthorization has already
+                    // registered on the cached path.
+                    Resolver.Resolve<IPushNotifications>().RegisterPushNotifications();
                 }
 
-                // Both the cached and fresh paths end here, but LoadCachedAuthorization already
-                // registered on the cached path, so that path registers twice.
-                Resolver.Resolve<IPushNotifications>().RegisterPushNotifications();
                 return true;
             }
             catch (InvalidOperationException ioe)
