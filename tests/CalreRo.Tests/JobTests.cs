@@ -1,11 +1,13 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Android.Content;
 using CalreRo.Common;
 using CalreRo.Model.Azure;
 using CalreRo.Pages;
+using MobileServices.Backend;
 using Stubs.Billing;
 using Stubs.Device;
 using Stubs.Push;
@@ -50,6 +52,19 @@ namespace CalreRo.Tests
             var screen = Do("tap Legal");
             Assert.Contains("== Legal ==", screen);
             Assert.Contains("information only", screen);
+        }
+
+        [Fact]
+        public void Legal_TappedWhileTheFeedLoads_LeavesTheStartPageToOfferContinue()
+        {
+            MobileBackend.FeedDelay = TimeSpan.FromSeconds(1);
+            Assert.DoesNotContain("[Continue]", Start());
+
+            Do("tap Legal");
+            Thread.Sleep(2500);
+            Assert.DoesNotContain("[Continue]", Do("back"));
+            Thread.Sleep(2500);
+            Assert.Contains("[Continue]", Do("wait 0"));
         }
 
         [Fact]
@@ -188,7 +203,7 @@ namespace CalreRo.Tests
         }
 
         [Fact]
-        public void AlertsList_GroupsTheUsersAlertsByState_AndDeletesOne()
+        public async Task AlertsList_GroupsTheUsersAlertsByState_AndDeletesOne_WhichSaveStoresAgain()
         {
             GooglePlayBilling.RecordPurchase(Constants.INAPP_PURCHASE_PRODUCT_IP_DROID);
             OpenResults(California);
@@ -199,6 +214,9 @@ namespace CalreRo.Tests
 
             screen = Do("tap Okay", "hold 2 Delete");
             Assert.Contains("No alerts found.", screen);
+
+            Do("back", "tap Save");
+            Assert.Single(await App.MobileService.GetTable<UserAlert>().Where(a => true).ToListAsync());
         }
 
         [Fact]

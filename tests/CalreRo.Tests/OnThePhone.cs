@@ -70,6 +70,7 @@ namespace CalreRo.Tests
         {
             Phone.Stop();
             MobileBackend.Failing = false;
+            MobileBackend.FeedDelay = TimeSpan.Zero;
         }
 
         private static void ResetSingleton(Type type)

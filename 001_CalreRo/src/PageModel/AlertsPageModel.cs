@@ -131,6 +131,10 @@ namespace CalreRo.PageModel
             // Only the first alert for this game and user is used, and any others are
             // ignored.
             var results = await table.Where(i => i.GameId == GameResult.GameId && i.ProviderId == App.AuthenticatedUser.UserId).ToListAsync();
+            // With none stored (deleted from the alerts list meanwhile), Save inserts the alert
+            // anew instead of updating a row that is gone.
+            if (results.Count == 0)
+                Alert.Id = null;
             foreach(var a in results)
             {
                 Alert = a;

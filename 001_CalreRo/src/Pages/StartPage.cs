@@ -46,7 +46,7 @@ namespace CalreRo.Pages
 			XmlLoader.Instance.OnBusyUpdate += OnBusyUpdate;
 
 			// _initialized makes the first load run only once. Returning from a pushed page fires
-			// OnAppearing again but does not reload.
+			// OnAppearing again and reloads only while no outcome has been shown.
 			if (!_initialized)
 			{
 				_initialized = true;
@@ -57,6 +57,11 @@ namespace CalreRo.Pages
 				// on the loaded data.
 				await XmlHelper.Instance.InitializeAsync(false);
 				OnPulsate();
+			}
+			else if (this.PageModel.IsInitializing)
+			{
+				// A load that ended while another page was on top went unheard, so it runs again.
+				await XmlLoader.Instance.InitializeAsync();
 			}
 		}
 

@@ -45,6 +45,7 @@ namespace MobileServices.Backend
             while (true)
             {
                 var context = await listener.GetContextAsync();
+                await Task.Delay(MobileBackend.FeedDelay);
                 using (var response = context.Response)
                 {
                     if (context.Request.Url.AbsolutePath.TrimStart('/') != Path.GetFileName(SampleData.FeedFile))
