@@ -57,14 +57,19 @@ namespace CalreRo.Tests
         [Fact]
         public void Legal_TappedWhileTheFeedLoads_LeavesTheStartPageToOfferContinue()
         {
-            MobileBackend.FeedDelay = TimeSpan.FromSeconds(1);
+            MobileBackend.FeedHeld = true;
             Assert.DoesNotContain("[Continue]", Start());
 
+            // The feed arrives while Legal is on top.
             Do("tap Legal");
-            Thread.Sleep(2500);
+            MobileBackend.FeedHeld = false;
+            Assert.True(SpinWait.SpinUntil(() => XmlHelper.Instance.Countries.Count > 0, 30000));
+            Do("wait 0");
+
+            MobileBackend.FeedHeld = true;
             Assert.DoesNotContain("[Continue]", Do("back"));
-            Thread.Sleep(2500);
-            Assert.Contains("[Continue]", Do("wait 0"));
+            MobileBackend.FeedHeld = false;
+            Assert.True(SpinWait.SpinUntil(() => Do("wait 0").Contains("[Continue]"), 30000));
         }
 
         [Fact]

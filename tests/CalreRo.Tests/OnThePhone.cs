@@ -70,7 +70,7 @@ namespace CalreRo.Tests
         {
             Phone.Stop();
             MobileBackend.Failing = false;
-            MobileBackend.FeedDelay = TimeSpan.Zero;
+            MobileBackend.FeedHeld = false;
         }
 
         private static void ResetSingleton(Type type)

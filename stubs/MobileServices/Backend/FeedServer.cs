@@ -45,7 +45,10 @@ namespace MobileServices.Backend
             while (true)
             {
                 var context = await listener.GetContextAsync();
-                await Task.Delay(MobileBackend.FeedDelay);
+                while (MobileBackend.FeedHeld)
+                {
+                    await Task.Delay(10);
+                }
                 using (var response = context.Response)
                 {
                     if (context.Request.Url.AbsolutePath.TrimStart('/') != Path.GetFileName(SampleData.FeedFile))

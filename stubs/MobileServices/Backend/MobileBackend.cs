@@ -18,8 +18,8 @@ namespace MobileServices.Backend
         /// <summary>While true every call answers 500 (InternalServerError), as a broken server does.</summary>
         public static bool Failing { get; set; }
 
-        /// <summary>How long the feed's web server waits before it answers, as over a slow network.</summary>
-        public static TimeSpan FeedDelay { get; set; }
+        /// <summary>While true the feed's web server holds its answers, as a stalled network does.</summary>
+        public static bool FeedHeld { get; set; }
 
         /// <summary>Serializes the reads and writes of the backend's files in the data folder.</summary>
         internal static readonly object FileLock = new object();
