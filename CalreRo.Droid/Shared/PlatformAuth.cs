@@ -96,8 +96,8 @@ namespace CalreRo.Shared
         public async Task ClearAuthorizationAsync()
         {
             try{
-                var app = new Android.Webkit.WebView(Forms.Context);
-                app.ClearCache(true);
+                var webView = new Android.Webkit.WebView(Forms.Context);
+                webView.ClearCache(true);
 
                 // Below Lollipop, cookies are removed with the older API and flushed through
                 // CookieSyncManager; from Lollipop on, RemoveAllCookies and Flush are used

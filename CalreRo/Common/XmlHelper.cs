@@ -136,19 +136,19 @@ namespace CalreRo.Common
             // country, builds new GameLocale objects from the XML. A missing jackpot becomes an
             // empty string, and other missing values stay null.
             var gameLocales = Document.Descendants("StateProv")
-                .Select(countries => new GameLocale
+                .Select(stateProv => new GameLocale
                 {
-                    Country = (string)countries.Attribute("country"),
-                    StateName = (string)countries.Attribute("stateprov_name"),
-                    StateId = (string)countries.Attribute("stateprov_id"),
-                    Games = countries.Descendants("game").Select(games => new Game
+                    Country = (string)stateProv.Attribute("country"),
+                    StateName = (string)stateProv.Attribute("stateprov_name"),
+                    StateId = (string)stateProv.Attribute("stateprov_id"),
+                    Games = stateProv.Descendants("game").Select(game => new Game
                     {
-                        GameId = (string)games.Attribute("game_id"),
-                        GameName = (string)games.Attribute("game_name"),
-                        LastDrawDate = (string)games.Element("lastdraw_date"),
-                        LastNumbers = (string)games.Element("lastdraw_numbers"),
-                        Jackpot = (string)games.Element("jackpot") ?? string.Empty,
-                        NextDrawDate = (string)games.Element("nextdraw_date")
+                        GameId = (string)game.Attribute("game_id"),
+                        GameName = (string)game.Attribute("game_name"),
+                        LastDrawDate = (string)game.Element("lastdraw_date"),
+                        LastNumbers = (string)game.Element("lastdraw_numbers"),
+                        Jackpot = (string)game.Element("jackpot") ?? string.Empty,
+                        NextDrawDate = (string)game.Element("nextdraw_date")
                     }).ToList()
                 });
 

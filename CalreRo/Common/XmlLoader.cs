@@ -97,10 +97,10 @@ namespace CalreRo.Common
                     }
                 }
 
-                var xmlHelper = Resolver.Resolve<IDownloadHelper>();
+                var downloadHelper = Resolver.Resolve<IDownloadHelper>();
 
                 // Busy is cleared here or in DownloadFailed once the download ends.
-                xmlHelper.DownloadCompleted += () => {
+                downloadHelper.DownloadCompleted += () => {
                     SetBusy(false);
                     if (OnReady != null)
                     {
@@ -108,7 +108,7 @@ namespace CalreRo.Common
                     }
                 };
 
-                xmlHelper.DownloadFailed += error => {
+                downloadHelper.DownloadFailed += error => {
                     SetBusy(false);
                     if (OnError != null)
                     {
@@ -116,7 +116,7 @@ namespace CalreRo.Common
                     }
                 };
                 
-                await xmlHelper.CreateDownloadTaskAsync(endpoints.Url);
+                await downloadHelper.CreateDownloadTaskAsync(endpoints.Url);
             }
             catch (Exception e)
             {

@@ -127,14 +127,14 @@ namespace CalreRo.Pages
 
 		private async void OnShareClicked(object sender, EventArgs e)
 		{
-            var message = XLabs.Ioc.Resolver.Resolve<ILuckyPhoneService>();
-            if (message == null || !message.CanSendSMS)
+            var phoneService = XLabs.Ioc.Resolver.Resolve<ILuckyPhoneService>();
+            if (phoneService == null || !phoneService.CanSendSMS)
             {
                 await UserDialogs.Instance.AlertAsync("Text messaging doesn't appear to be enabled on your device.", Constants.ErrorDialogTitle, Constants.BUTTON_OKAY);
                 return;
             }
 
-            message.SendInvitation("Get your lucky on with Lucky 4 You Lotto! http://share.example/app");
+            phoneService.SendInvitation("Get your lucky on with Lucky 4 You Lotto! http://share.example/app");
 		}
 
         private async void OnItemSelected(object sender, SelectedItemChangedEventArgs e)
