@@ -102,8 +102,7 @@ namespace CalreRo
         /// </summary>
         public static void ShowGamePage()
         {
-            var gamePage = new Pages.LottoResultsPage {
-                };
+            var gamePage = new Pages.LottoResultsPage();
             Application.Current.MainPage = new NavigationPage(gamePage);
         }
 

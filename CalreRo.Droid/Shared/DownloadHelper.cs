@@ -136,13 +136,9 @@ namespace CalreRo.Shared
 
         async Task<string> GetURLContentsAsync(HttpClient httpClient, string url)
         {
-            string document = null;
-
             // The client's timeout and buffer size bound the whole download. The body is decoded
             // by its charset, as UTF-8 when it names none.
-            document = await httpClient.GetStringAsync(url);
-        
-            return document;
+            return await httpClient.GetStringAsync(url);
         }
        
         static async Task SaveDocumentAsync(string document)

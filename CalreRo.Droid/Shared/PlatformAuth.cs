@@ -102,7 +102,7 @@ namespace CalreRo.Shared
                 // Below Lollipop, cookies are removed with the older API and flushed through
                 // CookieSyncManager; from Lollipop on, RemoveAllCookies and Flush are used
                 // instead.
-                if((int)Android.OS.Build.VERSION.SdkInt < (int)BuildVersionCodes.L)
+                if(Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.L)
                 {
                     CookieManager.Instance.RemoveAllCookie();
                     CookieSyncManager.CreateInstance(Forms.Context);

@@ -71,7 +71,6 @@ namespace CalreRo.PageModel
             // Materialized once so the catalogue query is not re-run for every Count and
             // FirstOrDefault per alert.
             var cachedGame = flattenedGames.ToList();
-            flattenedGames = null;
 
             foreach (var alert in alerts)
             {

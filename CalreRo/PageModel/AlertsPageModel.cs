@@ -8,7 +8,6 @@ using CalreRo.Model.Azure;
 using Microsoft.WindowsAzure.MobileServices;
 using Xamarin.Forms;
 using System.ComponentModel;
-using XLabs.Ioc;
 
 namespace CalreRo.PageModel
 {
@@ -24,7 +23,6 @@ namespace CalreRo.PageModel
         public AlertsPageModel(GameResult GameResult)
         {
             this.GameResult = GameResult;
-            var i = Resolver.Resolve<Interfaces.IPushNotifications>();
             // Until Init finds a stored alert, the threshold defaults to the current jackpot. Its
             // null ID makes Save insert it.
             Alert = new UserAlert { Threshold = GameResult.JackpotAsInt, GameId = GameResult.GameId, ProviderId = App.AuthenticatedUser.UserId };
@@ -85,7 +83,7 @@ namespace CalreRo.PageModel
                     // OverflowException above 2,147,483,647, which the catch handles.
                     Alert.Threshold = (int)v;
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     Alert.Threshold = 999999999;
                     return;

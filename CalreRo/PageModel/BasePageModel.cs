@@ -37,9 +37,7 @@ namespace CalreRo.PageModel
 
         public async Task<bool> RequestAuthorization(MobileServiceAuthenticationProvider provider)
         {            
-            bool result = await DependencyService.Get<IPlatformAuth>().AuthorizeAsync(provider);
-
-            return result;
+            return await DependencyService.Get<IPlatformAuth>().AuthorizeAsync(provider);
         }
 
         protected bool NetworkReachable ()
