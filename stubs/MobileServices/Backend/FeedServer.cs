@@ -39,7 +39,7 @@ namespace MobileServices.Backend
             }
         }
 
-        /// <summary>Answers each request: the feed at its name, 404 for anything else.</summary>
+        /// <summary>Answers each request: the feed at its name, 404 for anything else or while the feed is missing.</summary>
         static async Task Serve(HttpListener listener)
         {
             while (true)
@@ -51,7 +51,8 @@ namespace MobileServices.Backend
                 }
                 using (var response = context.Response)
                 {
-                    if (context.Request.Url.AbsolutePath.TrimStart('/') != Path.GetFileName(SampleData.FeedFile))
+                    if (context.Request.Url.AbsolutePath.TrimStart('/') != Path.GetFileName(SampleData.FeedFile)
+                        || !File.Exists(SampleData.FeedFile))
                     {
                         response.StatusCode = (int)HttpStatusCode.NotFound;
                         continue;
